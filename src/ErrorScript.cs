@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds only the states enum.
+/// </summary>
+public class ErrorScript : MonoBehaviour
+{
+    public enum states
+    {
+        broken,
+        repaired
+    }
+}
