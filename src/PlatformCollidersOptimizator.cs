@@ -7,6 +7,7 @@ using UnityEngine;
 /// </summary>
 public class PlatformCollidersOptimizator : MonoBehaviour
 {
+    [ContextMenu("Optimize Scene")]
     public void OptimizeScene()
     {
         // Removes earlier merged colliders so reruns do not stack.
@@ -141,6 +142,7 @@ public class PlatformCollidersOptimizator : MonoBehaviour
     /// <summary>
     /// Removes merged colliders and re-enables every floor and wall collider.
     /// </summary>
+    [ContextMenu("Revert Optimization")]
     public void RevertOptimization()
     {
         var collidersObjs = GameObject.FindGameObjectsWithTag("PlatformCollider");

@@ -311,10 +311,9 @@ public class PlayerBehaviour : MonoBehaviour {
 
 				if (dirHook.magnitude > hookAttachDistance)
 				{
-					// Moves hookForceScale units per second toward the point; because Translate
-					// uses local space and the player may be rotated or flipped, the actual path
-					// can differ from dirHook.
-					transform.Translate(dirHook.normalized * hookForceScale * Time.deltaTime);
+					// Moves hookForceScale units per second toward the point, in world space so
+					// that the player's rotation or flip does not bend the path.
+					transform.Translate(dirHook.normalized * hookForceScale * Time.deltaTime, Space.World);
 				}
 				else
 				{

@@ -96,6 +96,7 @@ public class PlayerBehaviour1 : MonoBehaviour {
 
 	public void CheckGround()
     {
+		UpdateGrounded();
     }
 
 	private void Awake()
@@ -264,8 +265,8 @@ public class PlayerBehaviour1 : MonoBehaviour {
 			
 			    if ( dirHook.magnitude > hookAttachDistance )
                 {
-					// Translate is in local space, so rotation or flip can bend the pull path.
-					transform.Translate(dirHook.normalized * hookForceScale * Time.deltaTime);
+					// In world space, so rotation or flip does not bend the pull path.
+					transform.Translate(dirHook.normalized * hookForceScale * Time.deltaTime, Space.World);
 				}
                 else
                 {
