@@ -29,7 +29,7 @@ public class MovingPlatform : PowerScript
         Vector2 pathVector = new Vector2(currentTarget.x,currentTarget.y) - new Vector2(transform.position.x,transform.position.y)+initialPosition;
         Vector2 movement = pathVector.normalized*Time.deltaTime *speed;
         // Clamp the last step to land exactly on the point, then swap targets.
-        if (movement.magnitude > pathVector.magnitude)
+        if (Time.deltaTime * speed >= pathVector.magnitude)
         {
             movement = pathVector;
             currentTarget = currentTarget == pathPoint1 ? pathPoint2 : pathPoint1;
