@@ -63,7 +63,7 @@ namespace UnityEngine
         public static void DestroyImmediate(Object obj) => Host.DestroyNow(obj);
 
         public static T FindObjectOfType<T>() where T : Object =>
-            Host.Active().SelectMany(g => g.components).OfType<T>().FirstOrDefault();
+            Host.Components<T>().FirstOrDefault();
     }
 
     public class GameObject : Object

@@ -162,7 +162,7 @@ namespace UnityEngine
 
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) => Hits(ray, maxDistance, -1).ToArray();
 
-        static IEnumerable<Collider> Colliders() => Host.Active().SelectMany(g => g.components).OfType<Collider>().Where(c => c.enabled);
+        static IEnumerable<Collider> Colliders() => Host.Components<Collider>().Where(c => c.enabled);
 
         static IEnumerable<RaycastHit> Hits(Ray ray, float maxDistance, int layerMask)
         {
@@ -183,7 +183,7 @@ namespace UnityEngine
         /// </summary>
         internal static void Step(float dt)
         {
-            var bodies = Host.Active().SelectMany(g => g.components).OfType<Rigidbody>().Where(b => !b.isKinematic).ToList();
+            var bodies = Host.Components<Rigidbody>().Where(b => !b.isKinematic).ToList();
             foreach (var body in bodies)
             {
                 body.velocity += (gravity + body.acceleration) * dt;
