@@ -134,11 +134,11 @@ public class PlayerBehaviour : MonoBehaviour {
 			Move(Input.GetAxis("Horizontal"), Input.GetKeyDown(jumpKeyCode));
             Rotate();
 
-            // Extra fall gravity is applied per frame in Update, so its strength depends on frame
-            // rate; skipped while hooked because the body is kinematic then.
+            // Extra fall gravity is applied in Update, scaled by the frame time so its strength
+            // does not depend on frame rate; skipped while hooked because the body is kinematic then.
             if ( !grounded && hookAnchor == null )
             {
-				rb.AddForce(Vector3.down * forceDownScale, ForceMode.Acceleration);
+				rb.AddForce(Vector3.down * forceDownScale * Time.deltaTime, ForceMode.VelocityChange);
 			}
 
             if ( !DirectionFlipFrozen )

@@ -130,11 +130,11 @@ public class PlayerBehaviour1 : MonoBehaviour {
 			Move(Input.GetAxis("Horizontal"), Input.GetKeyDown(jumpKeyCode));
             Rotate();
 
-            // Fall force is per-frame and frame-rate dependent; skipped while hooked since the
-            // body is kinematic.
+            // Fall force is scaled by the frame time, so it does not depend on frame rate; skipped
+            // while hooked since the body is kinematic.
             if ( !grounded && hookAnchor == null )
             {
-				rb.AddForce(Vector3.down * forceDownScale, ForceMode.Acceleration);
+				rb.AddForce(Vector3.down * forceDownScale * Time.deltaTime, ForceMode.VelocityChange);
 			}
 
             if ( !DirectionFlipFrozen )

@@ -39,6 +39,10 @@ public class PlayerTests
         float before = rb.velocity.y;
         Run(1);
         Assert.Equal((9.81f + player.forceDownScale) * 0.02f, before - rb.velocity.y, 3);
+        before = rb.velocity.y;
+        Host.Step(0.01f);
+        Host.Step(0.01f);
+        Assert.Equal((9.81f + player.forceDownScale) * 0.02f, before - rb.velocity.y, 3);
         Run(60);
         Assert.Equal(1, landings);
 
@@ -196,6 +200,7 @@ public class PlayerTests
         variant.hookMaxDistance = 15;
         variant.hookCooldownDuration = 0.5f;
         variant.rotationSpeed = 720;
+        variant.forceDownScale = 10;
         Run(1);
         variant.CheckGround();
         Assert.False(variant.Grounded);
@@ -210,7 +215,12 @@ public class PlayerTests
         Assert.Equal(5, rb.velocity.x);
         Assert.True(rb.velocity.y > 0);
         Input.SetAxis("Horizontal", 0);
-        Run(60);
+        Run(10);
+        float before = rb.velocity.y;
+        Host.Step(0.01f);
+        Host.Step(0.01f);
+        Assert.Equal((9.81f + variant.forceDownScale) * 0.02f, before - rb.velocity.y, 3);
+        Run(50);
 
         Input.PressMouse(0);
         Run(60);

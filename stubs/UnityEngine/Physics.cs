@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Impulse, Acceleration }
+    public enum ForceMode { Impulse, Acceleration, VelocityChange }
 
     public class Collider : Component
     {
@@ -102,11 +102,11 @@ namespace UnityEngine
         public bool isKinematic;
         internal Vector3 acceleration;
 
-        /// <summary>Mass 1: an impulse changes the velocity at once, an acceleration at the next step.</summary>
+        /// <summary>Mass 1: an impulse or a velocity change changes the velocity at once, an acceleration at the next step.</summary>
         public void AddForce(Vector3 force, ForceMode mode)
         {
             if (isKinematic) return;
-            if (mode == ForceMode.Impulse) velocity += force;
+            if (mode != ForceMode.Acceleration) velocity += force;
             else acceleration += force;
         }
     }
