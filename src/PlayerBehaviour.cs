@@ -582,6 +582,10 @@ public class PlayerBehaviour : MonoBehaviour {
 	/// </summary>
 	public void Reset()
 	{
+		// Unity also sends Reset in the editor, when the component is added or reset, before Start
+		// has set initialPosition.
+		if (!Application.isPlaying)
+			return;
 		transform.position = initialPosition;
 		lastDirection = 1;
 		paused = false;

@@ -526,6 +526,10 @@ public class PlayerBehaviour1 : MonoBehaviour {
 	/// </summary>
 	public void Reset()
 	{
+		// Unity also sends Reset in the editor, when the component is added or reset, before Start
+		// has set initialPosition.
+		if (!Application.isPlaying)
+			return;
 		transform.position = initialPosition;
 		lastDirection = 1;
 		paused = false;

@@ -89,6 +89,12 @@ namespace UnityEngine
         public static void Log(object message) => Console.WriteLine(message);
         public static void DrawLine(Vector3 start, Vector3 end) { }
     }
+
+    public static class Application
+    {
+        /// <summary>The host always plays; there is no edit mode here.</summary>
+        public static bool isPlaying => true;
+    }
 }
 
 namespace UnityEngine.Events
