@@ -86,10 +86,6 @@ public class PlatformCollidersOptimizator : MonoBehaviour
                     bCollider.size = b1.size;
                 }
             }
-            else
-            {
-                objsList.RemoveAt(objsList.Count - 1);
-            }
         }
     }
 
