@@ -524,7 +524,7 @@ public class PlayerBehaviour : MonoBehaviour {
         
 	}
     /// <summary>
-    /// Never started anywhere in the shown code; Damage pauses and raises OnDeath directly.
+    /// Never started; Damage pauses and raises OnDeath directly.
     /// </summary>
     private IEnumerator Kill()
     {

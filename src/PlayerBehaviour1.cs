@@ -470,7 +470,7 @@ public class PlayerBehaviour1 : MonoBehaviour {
         
 	}
     /// <summary>
-    /// Not started in the shown code; Damage handles death itself.
+    /// Never started; Damage handles death itself.
     /// </summary>
     private IEnumerator Kill()
     {
