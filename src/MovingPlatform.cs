@@ -26,7 +26,7 @@ public class MovingPlatform : PowerScript
     {
         // Path points are offsets from the start, so this is what remains to reach initialPosition
         // + currentTarget.
-        Vector2 pathVector = new Vector2(currentTarget.x,currentTarget.y) - new Vector2(transform.position.x,transform.position.y)+initialPosition;
+        Vector2 pathVector = currentTarget - new Vector2(transform.position.x,transform.position.y)+initialPosition;
         Vector2 movement = pathVector.normalized*Time.deltaTime *speed;
         // Clamp the last step to land exactly on the point, then swap targets.
         if (Time.deltaTime * speed >= pathVector.magnitude)

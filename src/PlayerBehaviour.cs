@@ -269,8 +269,7 @@ public class PlayerBehaviour : MonoBehaviour {
 			bool targetValido = Physics.Raycast(hookRay, out RaycastHit raycastHit, hookMaxDistance);
             if (targetValido)
 			{
-				var hook_targets_exclude = hookTargetsTagsToExclude;
-				foreach(string hook_target_tag in hook_targets_exclude)
+				foreach(string hook_target_tag in hookTargetsTagsToExclude)
                 {
 					// An excluded tag makes the whole shot miss; the ray does not continue past
 					// the excluded object.
@@ -477,10 +476,9 @@ public class PlayerBehaviour : MonoBehaviour {
 		}
 		rayX = coll.bounds.center.x;
 		Vector3 offset = new Vector3(rayX, coll.bounds.center.y + offsetY, coll.bounds.center.z);
-		Vector3 extended = offset;
 		// The debug line omits offsetX, so it is shorter than the actual cast when offsetX is
 		// nonzero.
-		Debug.DrawLine(extended, extended + direction * (coll.bounds.extents.x + 0.05f));
+		Debug.DrawLine(offset, offset + direction * (coll.bounds.extents.x + 0.05f));
 		int objectsMask = LayerMask.GetMask("Default") | LayerMask.GetMask("Ground");
 		Physics.Raycast(offset, direction, out RaycastHit raycastHit, coll.bounds.extents.x + 0.05f + offsetX, objectsMask);
 

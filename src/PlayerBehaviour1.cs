@@ -228,8 +228,7 @@ public class PlayerBehaviour1 : MonoBehaviour {
 			bool targetValido = Physics.Raycast(hookRay, out RaycastHit raycastHit, hookMaxDistance);
             if (targetValido)
             {
-				var hook_targets_exclude = hookTargetsTagsToExclude;
-				foreach(string hook_target_tag in hook_targets_exclude)
+				foreach(string hook_target_tag in hookTargetsTagsToExclude)
                 {
 					// An excluded tag cancels the shot; the ray does not pass through it.
 					if ( hook_target_tag == raycastHit.transform.tag )
@@ -425,8 +424,7 @@ public class PlayerBehaviour1 : MonoBehaviour {
 		}
 		rayX = coll.bounds.center.x;
 		Vector3 offset = new Vector3(rayX, coll.bounds.center.y + offsetY, coll.bounds.center.z);
-		Vector3 extended = offset;
-		Debug.DrawLine(extended, extended + direction * (coll.bounds.extents.x + 0.05f));
+		Debug.DrawLine(offset, offset + direction * (coll.bounds.extents.x + 0.05f));
 
 		int objectsMask = LayerMask.GetMask("Default") | LayerMask.GetMask("Ground");
 		Physics.Raycast(offset, direction, out RaycastHit raycastHit, coll.bounds.extents.x + 0.05f + offsetX, objectsMask);
