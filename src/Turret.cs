@@ -39,7 +39,7 @@ public class Turret : PowerScript
                 // itself; any closer collider blocks it.
                 if(hit.transform == Player)
                 {
-                    Top.transform.LookAt(Player,new Vector3(1,0,0));
+                    Top.transform.LookAt(Player,Vector3.right);
                     Shoot();
                 }
             }
