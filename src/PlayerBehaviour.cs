@@ -159,7 +159,7 @@ public class PlayerBehaviour : MonoBehaviour {
 		if (paused)
 			return;
 
-		Vector2 vel_debug = rb.velocity;
+		Vector2 vel = rb.velocity;
 		float direccion;
 		float axis_direction;
 
@@ -184,7 +184,7 @@ public class PlayerBehaviour : MonoBehaviour {
 		if (axis_direction == 0)
 		{
 			//idle - no esta apretando o el stick está relajado
-			vel_debug.x = 0;
+			vel.x = 0;
 		}
 		else if((axis_direction < 0 && !leftDirectionLocked) || (axis_direction > 0 && !rightDirectionLocked))
 		{
@@ -193,17 +193,17 @@ public class PlayerBehaviour : MonoBehaviour {
 				// El personaje mira a la direccion donde apunta el stick
 				lastDirection = axis_direction;
 			}
-			vel_debug.x = runVelocityScale * direccion;
+			vel.x = runVelocityScale * direccion;
 
 		}
 		// Caps horizontal speed at 5 either way; e.g. runVelocityScale 8 at full stick gives 8,
 		// clamped to 5.
-		vel_debug.x = Mathf.Clamp(vel_debug.x, -5, 5);  //running velocity fix
+		vel.x = Mathf.Clamp(vel.x, -5, 5);  //running velocity fix
 		// Converting through Vector2 drops z, so the Rigidbody's z velocity is zeroed every frame.
-		rb.velocity = vel_debug;
+		rb.velocity = vel;
 
 		// trasnformar float de velocidad en bool animacion caminar - caminando o no
-		if (Mathf.Abs(vel_debug.x) > 0.01f && grounded)
+		if (Mathf.Abs(vel.x) > 0.01f && grounded)
 		{
 			anim.SetBool("isWalking", true);
 		}
