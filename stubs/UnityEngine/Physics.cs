@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Impulse, Acceleration, VelocityChange }
+    public enum ForceMode { Impulse, VelocityChange }
 
     public class Collider : Component
     {
@@ -100,14 +100,11 @@ namespace UnityEngine
     {
         public Vector3 velocity;
         public bool isKinematic;
-        internal Vector3 acceleration;
 
-        /// <summary>Mass 1: an impulse or a velocity change changes the velocity at once, an acceleration at the next step.</summary>
+        /// <summary>Mass 1: an impulse and a velocity change both change the velocity at once.</summary>
         public void AddForce(Vector3 force, ForceMode mode)
         {
-            if (isKinematic) return;
-            if (mode != ForceMode.Acceleration) velocity += force;
-            else acceleration += force;
+            if (!isKinematic) velocity += force;
         }
     }
 
@@ -186,8 +183,7 @@ namespace UnityEngine
             var bodies = Host.Components<Rigidbody>().Where(b => !b.isKinematic).ToList();
             foreach (var body in bodies)
             {
-                body.velocity += (gravity + body.acceleration) * dt;
-                body.acceleration = Vector3.zero;
+                body.velocity += gravity * dt;
                 body.transform.position += body.velocity * dt;
             }
 
